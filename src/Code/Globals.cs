@@ -1,0 +1,7 @@
+namespace Aplicativo.Code
+{
+    public static class Globals
+    {
+        public static Taquilla taq;
+    }
+}

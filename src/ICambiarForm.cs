@@ -1,0 +1,7 @@
+namespace Aplicativo
+{
+    internal interface ICambiarForm
+    {
+        void CerrarForm();
+    }
+}
