@@ -1,3 +1,4 @@
+using Aplicativo.Code;
 using Aplicativo.Models;
 using Newtonsoft.Json;
 using System;
@@ -269,12 +270,12 @@ namespace Aplicativo
         }
 
         /// <summary>
-        /// Ticket list. A failure returns an empty ListRootTicket; a JSON null body returns null.
+        /// Ticket list. A failure returns an empty RootTicketList; a JSON null body returns null.
         /// </summary>
-        public ListRootTicket GetTicketList(string url)
+        public RootTicketList GetTicketList(string url)
         {
             url = url.Replace("https:", this.oUtils.EndPoint);
-            ListRootTicket oLista = new ListRootTicket();
+            RootTicketList oLista = new RootTicketList();
 
             try
             {
@@ -301,7 +302,7 @@ namespace Aplicativo
                 responseWeb.Close();
 
                 // Convertir el JSON de los tickets en una lista de tickets.
-                oLista = JsonConvert.DeserializeObject<ListRootTicket>(responseJsonTicket, new JsonSerializerSettings
+                oLista = JsonConvert.DeserializeObject<RootTicketList>(responseJsonTicket, new JsonSerializerSettings
                 {
                     NullValueHandling = NullValueHandling.Ignore
                 });
@@ -701,12 +702,12 @@ namespace Aplicativo
         /// Issues a ticket with a JSON body. Every failure is logged, regardless of the retry
         /// count, and solicitud is never set here.
         /// </summary>
-        public RootTicket GenerarTicketOL(string url, string parametros)
+        public Tickets GenerarTicketOL(string url, string parametros)
         {
             url = url.Replace("https:", this.oUtils.EndPoint);
 
             string strContestada = "";
-            RootTicket oTicket = new RootTicket();
+            Tickets oTicket = new Tickets();
             System.Diagnostics.Stopwatch timer = new System.Diagnostics.Stopwatch();
             // Started before the request is built, so the measured time includes setup,
             // connecting, upload and the wait for response headers.
@@ -745,7 +746,7 @@ namespace Aplicativo
                         strContestada += streamReader.ReadLine();
                 }
 
-                oTicket = JsonConvert.DeserializeObject<RootTicket>(strContestada, new JsonSerializerSettings
+                oTicket = JsonConvert.DeserializeObject<Tickets>(strContestada, new JsonSerializerSettings
                 {
                     NullValueHandling = NullValueHandling.Ignore
                 });

@@ -45,7 +45,7 @@ namespace Aplicativo.Models
                 
                 lastID++;
 
-                srialResponse.Add(new Logs { id = lastID, origin= origin, date = DateTime.Now.ToString(), error = error, pila_llamada = pila_llamada, username = Utils.oUserControl.username  });
+                srialResponse.Add(new Logs { id = lastID, origin= origin, date = DateTime.Now.ToString(), error = error, pila_llamada = pila_llamada, username = Utils.oUserControl?.username  });
                 var resul = JsonConvert.SerializeObject(srialResponse);
                 System.IO.File.WriteAllText(Application.StartupPath + "\\Logs.json", resul);
 

@@ -1,0 +1,6 @@
+namespace Aplicativo.Code
+{
+    public class Taquilla
+    {
+    }
+}

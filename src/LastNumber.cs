@@ -1,0 +1,7 @@
+namespace Aplicativo
+{
+    public class LastNumber
+    {
+        public int number { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Aplicativo
+{
+    public class MensajeAnulacion
+    {
+        public string message { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Aplicativo
+{
+    public class VentasPorSorteo
+    {
+        public Dictionary<string, decimal> ventas { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Aplicativo
+{
+    public class mensaje
+    {
+        public string message { get; set; }
+    }
+}
