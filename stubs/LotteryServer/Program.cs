@@ -41,6 +41,11 @@ int ultimaJugada = 0;
 IResult Mensaje(string message, int statusCode = 200) => Results.Json(new { message }, statusCode: statusCode);
 Sorteo? SorteoDe(int id) => sorteos.FirstOrDefault(s => s.id == id);
 TicketRec? Buscar(int id) => tickets.FirstOrDefault(t => t.id == id);
+IResult ConTicket(int id, Func<TicketRec, object> respuesta)
+{
+    lock (estado)
+        return Buscar(id) is { } t ? Results.Json(respuesta(t)) : Mensaje($"El ticket {id} no existe", 404);
+}
 decimal Premio(Jugada j) => SorteoDe(j.sorteo_id)?.result == j.number ? PagoPorUnidad * j.amount : 0;
 IEnumerable<TicketRec> Vigentes() => tickets.Where(t => t.status != "ANULADO");
 IEnumerable<Jugada> Pagadas() => tickets.Where(t => t.status == "PAGADO").SelectMany(t => t.jugadas);
@@ -126,12 +131,9 @@ app.MapGet("/animalitos", () => Results.Json(new
 app.MapPost("/tickets/sem", async (HttpRequest req) =>
 {
     var form = await req.ReadFormAsync();
-    var j = new Jugada { number = form["number"] };
-    if (!int.TryParse(form["sorteo_id"], out var sorteo) || !decimal.TryParse(form["amount"], CultureInfo.InvariantCulture, out var monto))
-        return Mensaje("Jugada inválida", 400);
-    j.sorteo_id = sorteo;
-    j.amount = monto;
-    if (!Valida(j)) return Mensaje("Jugada inválida", 400);
+    var leida = int.TryParse(form["sorteo_id"], out var sorteo) & decimal.TryParse(form["amount"], CultureInfo.InvariantCulture, out var monto);
+    var j = new Jugada { sorteo_id = sorteo, number = form["number"], amount = monto };
+    if (!leida || !Valida(j)) return Mensaje("Jugada inválida", 400);
     return Results.Json(new { error = "0", serial = Vender(new List<Jugada> { j }).serial });
 });
 app.MapPost("/tickets/buscar", async (HttpRequest req) =>
@@ -193,28 +195,11 @@ auth.MapPost("/tickets", async (HttpRequest req) =>
     return Results.Json(new { ticket = t, t.jugadas });
 });
 auth.MapGet("/tickets", (string? since, string? until) => Results.Json(Lista(since, until)));
-auth.MapGet("/tickets/{id:int}", (int id) =>
-{
-    lock (estado)
-        return Buscar(id) is { } t ? Results.Json(new { t.jugadas }) : Mensaje($"El ticket {id} no existe", 404);
-});
-auth.MapGet("/tickets/{id:int}/reimprimir", (int id) =>
-{
-    lock (estado)
-        return Buscar(id) is { } t ? Results.Json(new { ticket = t, t.jugadas }) : Mensaje($"El ticket {id} no existe", 404);
-});
-auth.MapGet("/tickets/{id:int}/duplicado", (int id) =>
-{
-    lock (estado)
-        return Buscar(id) is { } t ? Results.Json(new { loterias = t.jugadas }) : Mensaje($"El ticket {id} no existe", 404);
-});
-auth.MapGet("/tickets/{id:int}/repetir", (int id) =>
-{
-    lock (estado)
-        return Buscar(id) is { } t
-            ? Results.Json(t.jugadas.GroupBy(j => j.type!).ToDictionary(g => g.Key, g => g.Select(j => new { j.number, j.type, j.name })))
-            : Mensaje($"El ticket {id} no existe", 404);
-});
+auth.MapGet("/tickets/{id:int}", (int id) => ConTicket(id, t => new { t.jugadas }));
+auth.MapGet("/tickets/{id:int}/reimprimir", (int id) => ConTicket(id, t => new { ticket = t, t.jugadas }));
+auth.MapGet("/tickets/{id:int}/duplicado", (int id) => ConTicket(id, t => new { loterias = t.jugadas }));
+auth.MapGet("/tickets/{id:int}/repetir", (int id) => ConTicket(id, t =>
+    t.jugadas.GroupBy(j => j.type!).ToDictionary(g => g.Key, g => g.Select(j => new { j.number, j.type, j.name }))));
 auth.MapGet("/tickets/{id:int}/repetir/nuevo", (int id) =>
 {
     lock (estado)
