@@ -140,12 +140,18 @@ namespace Aplicativo
                 // stays unchanged and nothing is logged.
                 if (web.Response != null)
                 {
-                    var resp = new StreamReader(web.Response.GetResponseStream()).ReadToEnd();
-                    // An exception thrown here, such as for a body that is not JSON, is not
-                    // handled by the catch clauses below and reaches the caller.
-                    mensaje m = JsonConvert.DeserializeObject<mensaje>(resp);
-                    if (m != null)
-                        code = m.message;
+                    string resp;
+                    using (var errorReader = new StreamReader(web.Response.GetResponseStream()))
+                        resp = errorReader.ReadToEnd();
+                    web.Response.Close();
+                    // A body that is not JSON, such as an HTML error page, leaves code unchanged.
+                    try
+                    {
+                        mensaje m = JsonConvert.DeserializeObject<mensaje>(resp);
+                        if (m != null)
+                            code = m.message;
+                    }
+                    catch (JsonException) { }
                 }
             }
             // Otros errores
@@ -430,7 +436,7 @@ namespace Aplicativo
                 oWebRequest.AutomaticDecompression = (DecompressionMethods.GZip | DecompressionMethods.Deflate);
                 oWebRequest.Method = WebRequestMethods.Http.Post;
                 string datosDecoficados = data;
-                byte[] btDatos = Encoding.Default.GetBytes(datosDecoficados); // Adaptarla al formato del endpoint
+                byte[] btDatos = Encoding.UTF8.GetBytes(datosDecoficados); // Adaptarla al formato del endpoint
                 oWebRequest.ContentType = "application/json";
                 oWebRequest.Accept = "application/json";
                 oWebRequest.ContentLength = btDatos.Length;
@@ -464,6 +470,7 @@ namespace Aplicativo
             }
             catch (WebException ex)
             {
+                ex.Response?.Close();
                 logs.save(ex.Message, ex.StackTrace, "WebException", this.oUtils);
             }
             // Otros errores
@@ -494,7 +501,7 @@ namespace Aplicativo
                 oWebRequest.AutomaticDecompression = (DecompressionMethods.GZip | DecompressionMethods.Deflate);
                 oWebRequest.Method = WebRequestMethods.Http.Post;
                 string datosDecoficados = parametros;
-                byte[] btDatos = Encoding.Default.GetBytes(datosDecoficados); // Adaptarla al formato del endpoint
+                byte[] btDatos = Encoding.UTF8.GetBytes(datosDecoficados); // Adaptarla al formato del endpoint
                 oWebRequest.ContentType = "application/json";
                 oWebRequest.Accept = "application/json";
                 oWebRequest.ContentLength = btDatos.Length;
@@ -648,6 +655,7 @@ namespace Aplicativo
             }
             catch (WebException ex)
             {
+                ex.Response?.Close();
                 logs.save(ex.Message, ex.StackTrace, "WebException", this.oUtils);
             }
             // Otros errores
@@ -720,7 +728,7 @@ namespace Aplicativo
                 oWebRequest.AutomaticDecompression = (DecompressionMethods.GZip | DecompressionMethods.Deflate);
                 oWebRequest.Method = WebRequestMethods.Http.Post;
                 string datosDecoficados = parametros;
-                byte[] btDatos = Encoding.Default.GetBytes(datosDecoficados); // Adaptarla al formato del endpoint
+                byte[] btDatos = Encoding.UTF8.GetBytes(datosDecoficados); // Adaptarla al formato del endpoint
                 oWebRequest.ContentType = "application/json";
                 oWebRequest.Accept = "application/json";
                 oWebRequest.ContentLength = btDatos.Length;
@@ -764,6 +772,7 @@ namespace Aplicativo
             }
             catch (WebException ex)
             {
+                ex.Response?.Close();
                 logs.save(ex.Message, ex.StackTrace, "WebException", this.oUtils);
             }
             // Otros errores
@@ -798,7 +807,7 @@ namespace Aplicativo
                 oWebRequest.Headers.Add(HttpRequestHeader.AcceptEncoding, "gzip");
                 oWebRequest.Method = WebRequestMethods.Http.Post;
                 string datosDecoficados = parametros;
-                byte[] btDatos = Encoding.Default.GetBytes(datosDecoficados); // Adaptarla al formato del endpoint
+                byte[] btDatos = Encoding.UTF8.GetBytes(datosDecoficados); // Adaptarla al formato del endpoint
                 oWebRequest.ContentType = "application/json";
                 oWebRequest.Accept = "application/json";
                 oWebRequest.ContentLength = btDatos.Length;
@@ -851,6 +860,7 @@ namespace Aplicativo
             }
             catch (WebException ex)
             {
+                ex.Response?.Close();
                 logs.save(ex.Message, ex.StackTrace, "WebException", this.oUtils);
             }
             // Otros errores
@@ -909,6 +919,7 @@ namespace Aplicativo
             }
             catch (WebException ex)
             {
+                ex.Response?.Close();
                 logs.save(ex.Message, ex.StackTrace, "WebException", this.oUtils);
                 // Only a WebException marks the ticket with error "1". A JSON or other failure
                 // returns the empty TicketSem with error at its initial value.
@@ -1625,6 +1636,7 @@ namespace Aplicativo
             }
             catch (WebException ex)
             {
+                ex.Response?.Close();
                 logs.save(ex.Message, ex.StackTrace, "WebException", this.oUtils);
             }
             // Otros errores

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace Aplicativo.Models
 {
@@ -33,6 +35,8 @@ namespace Aplicativo.Models
                 int count = sortListUsers.Count();
                 int lastID = sortListUsers[count-2].id;
                 lastID++;
+                // Users is null when the file already existed at construction and load() wasn't called.
+                Users = Users ?? sortListUsers;
                 Users.Add(new UserRegister { id = lastID, username = username, password = password });
                 var resul = JsonConvert.SerializeObject(Users);
                 System.IO.File.WriteAllText(Application.StartupPath + "\\Users.json", resul);
@@ -77,6 +81,25 @@ namespace Aplicativo.Models
     {
         public int id { get; set; }
         public string username { get; set; }
+        [JsonConverter(typeof(ClaveProtegida))]
         public string password { get; set; }
+    }
+
+    /// <summary>
+    /// Writes a password to Users.json protected with DPAPI for the current Windows user, and reads
+    /// it back in plain text. A value that isn't protected, from a file written before, is read as
+    /// it stands.
+    /// </summary>
+    public class ClaveProtegida : JsonConverter<string>
+    {
+        public override void WriteJson(JsonWriter writer, string value, JsonSerializer serializer) =>
+            writer.WriteValue(Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser)));
+
+        public override string ReadJson(JsonReader reader, Type objectType, string existingValue, bool hasExistingValue, JsonSerializer serializer)
+        {
+            var valor = (string)reader.Value;
+            try { return valor == null ? null : Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(valor), null, DataProtectionScope.CurrentUser)); }
+            catch (Exception e) when (e is FormatException || e is CryptographicException) { return valor; }
+        }
     }
 }

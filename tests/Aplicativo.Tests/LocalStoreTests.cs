@@ -34,18 +34,22 @@ namespace Aplicativo.Tests
         {
             File.Delete(Ruta("Users.json"));
             var users = new UsersRegisterModel();
-            users.save("ana", "1");
+            users.save("ana", "clave-ana");
             users.save("luis", "2");
+            Assert.DoesNotContain("clave-ana", File.ReadAllText(Ruta("Users.json")));
+
+            new UsersRegisterModel().save("eva", "3");
 
             var leidos = new UsersRegisterModel();
             leidos.load();
-            Assert.Equal(new[] { "Seleccione...", "ana", "luis", "Otro" }, leidos.Users.Select(u => u.username));
-            Assert.Equal(new[] { 0, 1, 2, 999999 }, leidos.Users.Select(u => u.id));
+            Assert.Equal("clave-ana", leidos.Users[1].password);
+            Assert.Equal(new[] { "Seleccione...", "ana", "luis", "eva", "Otro" }, leidos.Users.Select(u => u.username));
+            Assert.Equal(new[] { 0, 1, 2, 3, 999999 }, leidos.Users.Select(u => u.id));
 
-            var restantes = leidos.delete("ana", "1");
-            Assert.Equal(new[] { "Seleccione...", "luis", "Otro" }, restantes.Select(u => u.username));
+            var restantes = leidos.delete("ana", "clave-ana");
+            Assert.Equal(new[] { "Seleccione...", "luis", "eva", "Otro" }, restantes.Select(u => u.username));
             leidos.load();
-            Assert.Equal(3, leidos.Users.Count);
+            Assert.Equal(4, leidos.Users.Count);
         }
 
         [Fact]

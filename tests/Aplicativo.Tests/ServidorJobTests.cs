@@ -4,6 +4,10 @@ using Newtonsoft.Json;
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -40,6 +44,33 @@ namespace Aplicativo.Tests
             Assert.Null(user);
             Assert.Equal("Usuario o clave incorrectos", code);
             Assert.False(oUtils.solicitud);
+        }
+
+        [Fact]
+        public void Login_answered_with_an_error_page_gives_null_and_leaves_code_as_passed()
+        {
+            var libre = new TcpListener(IPAddress.Loopback, 0);
+            libre.Start();
+            int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
+            libre.Stop();
+            var pagina = new HttpListener();
+            pagina.Prefixes.Add($"http://127.0.0.1:{puerto}/");
+            pagina.Start();
+            var atendida = Task.Run(() =>
+            {
+                var contexto = pagina.GetContext();
+                contexto.Response.StatusCode = 502;
+                var html = Encoding.UTF8.GetBytes("<html><body>Bad Gateway</body></html>");
+                contexto.Response.OutputStream.Write(html, 0, html.Length);
+                contexto.Response.Close();
+            });
+
+            string code = "previo";
+            var user = new RootObjectDAO(new Utils { EndPoint = "http:" }).LogueoFromJson($"https://127.0.0.1:{puerto}/login", "username=taquilla1&password=1234", ref code);
+            atendida.Wait();
+            pagina.Stop();
+            Assert.Null(user);
+            Assert.Equal("previo", code);
         }
 
         [Fact]
