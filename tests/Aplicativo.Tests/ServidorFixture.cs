@@ -23,10 +23,7 @@ namespace Aplicativo.Tests
             var raiz = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(raiz, "Aplicativo.sln")))
                 raiz = Path.GetDirectoryName(raiz);
-            var libre = new TcpListener(IPAddress.Loopback, 0);
-            libre.Start();
-            int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
-            libre.Stop();
+            int puerto = PuertoLibre();
 
             var dll = Path.Combine(raiz, "stubs", "LotteryServer", "bin", "Debug", "net10.0", "LotteryServer.dll");
             var inicio = new ProcessStartInfo("dotnet", $"\"{dll}\" --urls http://127.0.0.1:{puerto}") { UseShellExecute = false };
@@ -39,6 +36,15 @@ namespace Aplicativo.Tests
                 try { using (new TcpClient("127.0.0.1", puerto)) return; }
                 catch (SocketException) when (DateTime.Now < limite && !proceso.HasExited) { }
             }
+        }
+
+        public static int PuertoLibre()
+        {
+            var libre = new TcpListener(IPAddress.Loopback, 0);
+            libre.Start();
+            int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
+            libre.Stop();
+            return puerto;
         }
 
         /// <summary>A caller's part: its own Utils on plain HTTP, a DAO sharing it, the login stored.</summary>

@@ -5,7 +5,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -49,10 +48,7 @@ namespace Aplicativo.Tests
         [Fact]
         public void Login_answered_with_an_error_page_gives_null_and_leaves_code_as_passed()
         {
-            var libre = new TcpListener(IPAddress.Loopback, 0);
-            libre.Start();
-            int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
-            libre.Stop();
+            int puerto = ServidorFixture.PuertoLibre();
             var pagina = new HttpListener();
             pagina.Prefixes.Add($"http://127.0.0.1:{puerto}/");
             pagina.Start();
